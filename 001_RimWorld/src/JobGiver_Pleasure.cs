@@ -1,0 +1,45 @@
+using System.Linq;
+using Verse;
+using Verse.AI;
+using RimWorld;
+
+namespace RimWorld
+{
+	public class JobGiver_Pleasure : ThinkNode_JobGiver
+	{
+		private const float MaxNuzzleDistance = 15f;
+
+		/// <summary>
+		/// Picks a random same-faction humanlike within 15 cells, in the same room, on an allowed
+		/// cell and able to interact.
+		/// </summary>
+		protected override Job TryGiveJob (Pawn pawn)
+		{
+			var list = pawn.Map.mapPawns.SpawnedPawnsInFaction(pawn.Faction);
+			Pawn pawn2;
+			if (!list.Where(delegate(Pawn p)
+			{
+				bool result;
+				if (p.RaceProps.Humanlike && p.Position.InHorDistOf(pawn.Position, MaxNuzzleDistance) && pawn.GetRoom(RegionType.Set_Passable) == p.GetRoom(RegionType.Set_Passable) && !p.Position.IsForbidden(pawn))
+				{
+					result = p.CanCasuallyInteractNow(false);
+				}
+				else
+				{
+					result = false;
+				}
+				return result;
+			}).TryRandomElement(out pawn2))
+			{
+				// With no candidate, no job is given.
+				return null;
+			}
+			// The pawn walks to the target, and the job expires after 3000 ticks.
+			return new Job(SlaveJobDefOf.Pleasure, pawn2)
+			{
+				locomotionUrgency = LocomotionUrgency.Walk,
+				expiryInterval = 3000
+			};
+		}
+	}
+}

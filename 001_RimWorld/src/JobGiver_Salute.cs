@@ -1,0 +1,38 @@
+using System.Collections.Generic;
+using System.Linq;
+using Verse;
+using Verse.AI;
+using RimWorld;
+
+namespace RimWorld
+{
+    /// <summary>
+    /// Idle-time job giver: picks a random nearby humanlike pawn of the same faction and walks over
+    /// to salute it; returns null when nobody qualifies.
+    /// </summary>
+    public class JobGiver_Salute : ThinkNode_JobGiver
+    {
+        private const float MaxNuzzleDistance = 15f;
+
+        protected override Job TryGiveJob(Pawn pawn)
+        {
+            List<Pawn> allPawnsSpawned = pawn.Map.mapPawns.SpawnedPawnsInFaction(pawn.Faction);
+            Pawn result;
+            // The radius is written as a literal 15, matching MaxNuzzleDistance; both must change
+            // together. The candidate list includes the acting pawn itself, since nothing excludes
+            // it.
+            if (!((from p in allPawnsSpawned
+                   where p.RaceProps.Humanlike && p.Position.InHorDistOf(pawn.Position, 15f) && pawn.GetRoom(RegionType.Set_Passable) == p.GetRoom(RegionType.Set_Passable) && !p.Position.IsForbidden(pawn) && p.CanCasuallyInteractNow(false)
+                   select p).TryRandomElement(out result)))
+            {
+                return null;
+            }
+            // Walking pace, and the job expires after 3000 ticks if not finished.
+            return new Job(SlaveJobDefOf.Salute, result)
+            {
+                locomotionUrgency = LocomotionUrgency.Walk,
+                expiryInterval = 3000
+            };
+        }
+    }
+}
