@@ -107,7 +107,7 @@ public class LetterStack
 public static class DropCellFinder
 {
     public static IntVec3 TradeDropSpot(Map map) =>
-        map.AllCells.Where(c => map.Passable(c) && map.ThingsAt(c).Count == 0).OrderBy(c => c.DistanceToSquared(map.Center)).First();
+        map.AllCells.Where(c => map.ThingsAt(c).Count == 0).OrderBy(c => c.DistanceToSquared(map.Center)).First();
 }
 
 public class ActiveDropPodInfo
@@ -118,7 +118,6 @@ public class ActiveDropPodInfo
 
     public Thing SingleContainedThing
     {
-        get => innerContainer.FirstOrDefault();
         set
         {
             innerContainer.Clear();

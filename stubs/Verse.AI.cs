@@ -191,7 +191,7 @@ public static class ToilFailConditions
         driver.AddFailCondition(() => driver.CurJob.GetTarget(ind).Thing is not Thing t || !t.Spawned || t.Position.IsForbidden(driver.pawn));
 
     public static void FailOnNotCasualInterruptible(this JobDriver driver, TargetIndex ind) =>
-        driver.AddFailCondition(() => driver.CurJob.GetTarget(ind).Thing is Pawn p && p.InMentalState);
+        driver.AddFailCondition(() => driver.CurJob.GetTarget(ind).Thing is Pawn p && !p.CanCasuallyInteractNow());
 }
 
 public static class Toils_Goto

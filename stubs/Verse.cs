@@ -374,7 +374,7 @@ public class Thing
         Map = map;
         Position = cell;
         map.things.Add(this);
-        map.regionsDirty = true;
+        map.regionsDirty |= !def.passable;
     }
 
     public void Destroy()
@@ -384,7 +384,7 @@ public class Thing
             Map.ThingsAt(position).Remove(this);
             Map.things.Remove(this);
             Map.designationManager.RemoveAllDesignationsOn(this);
-            Map.regionsDirty = true;
+            Map.regionsDirty |= !def.passable;
             Map = null;
         }
         Destroyed = true;
