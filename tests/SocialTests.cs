@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Reflection;
 using RimWorld;
 using Verse;
@@ -17,8 +16,7 @@ public class SocialTests : World
     {
         Pawn initiator = AddPawn("Colonist", 5, 5), recipient = AddPawn("Colonist", 12, 9);
         var giver = (ThinkNode)Activator.CreateInstance(giverType);
-        // The giver may pick the initiator itself; ask again until it picks the recipient.
-        Job job = Enumerable.Range(0, 100).Select(_ => giver.TryIssueJobPackage(initiator, default).Job).First(j => j.targetA.Thing == recipient);
+        Job job = giver.TryIssueJobPackage(initiator, default).Job;
 
         initiator.jobs.StartJob(initiator, job);
         Tick(400);
@@ -36,14 +34,14 @@ public class SocialTests : World
     public void GiverTakesOnlyNearbyHumanlikesOfTheFactionInTheRoomAbleToInteract(Type giverType)
     {
         var giver = (ThinkNode)Activator.CreateInstance(giverType);
-        Pawn pawn = AddPawn("Unsullied", 5, 5);
+        Pawn pawn = AddPawn("Unsullied", 5, 5), near = AddPawn("Colonist", 5, 7);
 
         Job job = giver.TryIssueJobPackage(pawn, default).Job;
-        Assert.Same(pawn, job.targetA.Thing);
+        Assert.Same(near, job.targetA.Thing);
         Assert.Equal(LocomotionUrgency.Walk, job.locomotionUrgency);
         Assert.Equal(3000, job.expiryInterval);
 
-        map.forbiddenCells.Add(pawn.Position);
+        map.forbiddenCells.Add(near.Position);
         AddPawn("Colonist", 5, 21);
         AddPawn("Colonist", 6, 6, Outlanders);
         AddPawn("Dothraki1_Horse", 4, 4);
@@ -107,6 +105,7 @@ public class SocialTests : World
     public void ChanceNodeRunsItsChildrenWhenTheRollFiresAtMostOncePer100Ticks()
     {
         Pawn pawn = AddPawn("Colonist", 5, 5);
+        AddPawn("Colonist", 5, 6);
         var node = new ThinkNode_SlaveChancePerHour_Constant { subNodes = { new JobGiver_Salute() } };
         FieldInfo mtbHours = node.GetType().GetField("mtbHours", BindingFlags.NonPublic | BindingFlags.Instance);
         mtbHours.SetValue(node, 0.0001f);

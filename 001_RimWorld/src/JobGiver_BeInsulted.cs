@@ -20,7 +20,7 @@ namespace RimWorld
 			if (!list.Where(delegate(Pawn p)
 			{
 				bool result;
-				if (p.RaceProps.Humanlike && p.Position.InHorDistOf(pawn.Position, MaxNuzzleDistance) && pawn.GetRoom(RegionType.Set_Passable) == p.GetRoom(RegionType.Set_Passable) && !p.Position.IsForbidden(pawn))
+				if (p != pawn && p.RaceProps.Humanlike && p.Position.InHorDistOf(pawn.Position, MaxNuzzleDistance) && pawn.GetRoom(RegionType.Set_Passable) == p.GetRoom(RegionType.Set_Passable) && !p.Position.IsForbidden(pawn))
 				{
 					result = p.CanCasuallyInteractNow(false);
 				}

@@ -19,10 +19,9 @@ namespace RimWorld
             List<Pawn> allPawnsSpawned = pawn.Map.mapPawns.SpawnedPawnsInFaction(pawn.Faction);
             Pawn result;
             // The radius is written as a literal 15, matching MaxNuzzleDistance; both must change
-            // together. The candidate list includes the acting pawn itself, since nothing excludes
-            // it.
+            // together.
             if (!((from p in allPawnsSpawned
-                   where p.RaceProps.Humanlike && p.Position.InHorDistOf(pawn.Position, 15f) && pawn.GetRoom(RegionType.Set_Passable) == p.GetRoom(RegionType.Set_Passable) && !p.Position.IsForbidden(pawn) && p.CanCasuallyInteractNow(false)
+                   where p != pawn && p.RaceProps.Humanlike && p.Position.InHorDistOf(pawn.Position, 15f) && pawn.GetRoom(RegionType.Set_Passable) == p.GetRoom(RegionType.Set_Passable) && !p.Position.IsForbidden(pawn) && p.CanCasuallyInteractNow(false)
                    select p).TryRandomElement(out result)))
             {
                 return null;
