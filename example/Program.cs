@@ -34,7 +34,8 @@ Add(new Building(), "PowerSwitch", 6, 6, DesignationDefOf.Flick);
 Add(new Plant(), "Corn", 20, 8, DesignationDefOf.CutPlant);
 Add(new Plant { Growth = 1f }, "Corn", 21, 8);
 Add(new Building(), "SpikeTrap", 5, 18, DesignationDefOf.RearmTrap);
-Add(new Building(), "Rock", 2, 2);
+Add(new Building(), "Rock", 2, 2, DesignationDefOf.Mine);
+Add(new Building(), "Rock", 2, 3);
 Console.WriteLine("Pawns at the start: " + string.Join(", ", map.things.OfType<Pawn>().Select(p => $"{p} ({p.kindDef.defName}, {p.Faction})")));
 
 IncidentDef incident = DefDatabase<IncidentDef>.GetNamed("SlavePodLanding");

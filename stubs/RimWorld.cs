@@ -53,6 +53,7 @@ public static class DesignationDefOf
     public static DesignationDef CutPlant;
     public static DesignationDef HarvestPlant;
     public static DesignationDef RearmTrap;
+    public static DesignationDef Mine;
 }
 
 public class FactionDef : Def

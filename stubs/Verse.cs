@@ -512,6 +512,8 @@ public class DesignationManager
 
     public IEnumerable<Designation> AllDesignationsOn(Thing t) => t == null ? Enumerable.Empty<Designation>() : allDesignations.Where(d => d.target == t);
 
+    public Designation DesignationAt(IntVec3 c, DesignationDef def) => allDesignations.Find(d => d.def == def && d.target.Position == c);
+
     public void RemoveAllDesignationsOn(Thing t) => allDesignations.RemoveAll(d => d.target == t);
 }
 

@@ -21,7 +21,7 @@ public class WorkGiverTests : World
     [InlineData(typeof(JobGiver_SlaveCleanFilth), "Filth_Dirt", null, "Clean")]
     [InlineData(typeof(JobGiver_SlaveFlick), "PowerSwitch", "Flick", "Flick")]
     [InlineData(typeof(JobGiver_SlaveCutPlant), "Corn", "CutPlant", "CutPlant")]
-    [InlineData(typeof(JobGiver_SlaveMine), "Rock", null, "Mine")]
+    [InlineData(typeof(JobGiver_SlaveMine), "Rock", "Mine", "Mine")]
     [InlineData(typeof(JobGiver_SlavePlantHarvest), "Corn", "HarvestPlant", "Harvest")]
     [InlineData(typeof(JobGiver_SlaveRearmTrap), "SpikeTrap", "RearmTrap", "RearmTrap")]
     public void GiverGivesItsJobOnTheTarget(Type giver, string thing, string designation, string jobDef)
@@ -46,7 +46,8 @@ public class WorkGiverTests : World
             Assert.Null(Give(giver, unspawned));
 
         Add("PowerSwitch", 1, 2, "CutPlant", "Flick");
-        Add("CollapsedRocks", 2, 1);
+        Add("CollapsedRocks", 2, 1, "Mine");
+        Add("Rock", 1, 1);
         ((Plant)Add("Corn", 2, 2)).Growth = 0.5f;
         Add("PowerSwitch", 0, 2, "RearmTrap");
         foreach (Type giver in Givers)

@@ -98,7 +98,7 @@ namespace Verse
             if (region == null)
                 return null;
 
-            // Any edifice next to a sampled cell counts here, with no designation check; only
+            // An edifice next to a sampled cell counts when its cell is designated for mining;
             // collapsed rocks are skipped.
             for (int i = 0; i < 40; i++)
             {
@@ -107,7 +107,8 @@ namespace Verse
                 {
                     var cell = randomCell + GenAdj.CardinalDirections[j];
                     var edif = cell.GetEdifice(pawn.Map);
-                    if (edif == null || edif.def == ThingDefOf.CollapsedRocks || !pawn.CanReserve(edif))
+                    if (edif == null || edif.def == ThingDefOf.CollapsedRocks ||
+                        pawn.Map.designationManager.DesignationAt(cell, DesignationDefOf.Mine) == null || !pawn.CanReserve(edif))
                         continue;
 
                     return new Job(JobDefOf.Mine, edif);
