@@ -45,7 +45,7 @@ public class WorkGiverTests : World
         foreach (Type giver in Givers[1..])
             Assert.Null(Give(giver, unspawned));
 
-        Add("PowerSwitch", 1, 2, "CutPlant", "Flick");
+        Add("PowerSwitch", 1, 2, "CutPlant");
         Add("CollapsedRocks", 2, 1, "Mine");
         Add("Rock", 1, 1);
         ((Plant)Add("Corn", 2, 2)).Growth = 0.5f;

@@ -40,13 +40,11 @@ namespace Verse
                 {
                     var cell = randomCell + GenAdj.CardinalDirections[j];
                     var firstBuilding = cell.GetFirstBuilding(pawn.Map);
-                    // Only the first designation on the building is examined: if it is not a flick
-                    // designation or the building cannot be reserved, the whole search stops with
-                    // no job.
+                    // A building that carries no flick designation or cannot be reserved is skipped.
                     foreach (var designation in pawn.Map.designationManager.AllDesignationsOn(firstBuilding))
                     {
                         if (designation.def != DesignationDefOf.Flick || !pawn.CanReserve(firstBuilding))
-                            return null;
+                            continue;
 
                         return new Job(JobDefOf.Flick, firstBuilding);
                     }
@@ -73,12 +71,12 @@ namespace Verse
                 {
                     var cell = randomCell + GenAdj.CardinalDirections[j];
                     Plant plant = cell.GetPlant(pawn.Map);
-                    // As with flicking, the first designation decides: anything other than a cut
-                    // designation ends the search with no job.
+                    // As with flicking, a plant without a cut designation or that cannot be reserved
+                    // is skipped.
                     foreach (var designation in pawn.Map.designationManager.AllDesignationsOn(plant))
                     {
                         if (designation.def != DesignationDefOf.CutPlant || !pawn.CanReserve(plant))
-                            return null;
+                            continue;
 
                         return new Job(JobDefOf.CutPlant, plant);
                     }
@@ -141,8 +139,7 @@ namespace Verse
                         return new Job(JobDefOf.Harvest, plant);
                     foreach (var designation in pawn.Map.designationManager.AllDesignationsOn(plant))
                     {
-                        // Unlike the flick and cut givers, a non-matching designation moves on to
-                        // the next one instead of ending the search.
+                        // A non-matching designation moves on to the next one.
                         if (designation.def != DesignationDefOf.HarvestPlant || !pawn.CanReserve(plant))
                             continue;
 
