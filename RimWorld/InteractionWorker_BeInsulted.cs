@@ -13,11 +13,11 @@ namespace RimWorld
 		/// </summary>
 		public override void Interacted (Pawn initiator, Pawn recipient, List<RulePackDef> extraSentencePacks)
 		{
-			this.AddPleasuredThought (initiator, recipient);
+			this.AddBeInsultedThought (initiator, recipient);
 			this.TryGiveName (initiator, recipient);
 		}
 
-		private void AddPleasuredThought (Pawn initiator, Pawn recipient)
+		private void AddBeInsultedThought (Pawn initiator, Pawn recipient)
 		{
 			Thought_Memory thought_Memory = (Thought_Memory)ThoughtMaker.MakeThought (SlaveThoughtDefOf.BeInsulted);
 			// The BeInsulted memory is attached to the recipient's mood.
@@ -31,7 +31,7 @@ namespace RimWorld
 			if ((initiator.Name == null || initiator.Name.Numerical) && Rand.Value < initiator.RaceProps.nameOnNuzzleChance) {
 				// The old label is saved before renaming so the message can quote it.
 				string value = (initiator.Name == null) ? initiator.LabelIndefinite () : initiator.Name.ToStringFull;
-				initiator.Name = PawnBioAndNameGenerator.GeneratePawnName (initiator, NameStyle.Full, (string)null);
+				initiator.Name = PawnBioAndNameGenerator.GeneratePawnName (initiator, NameStyle.Full, null);
 				// The message is sent only when the recipient is a player pawn.
 				if (recipient.Faction == Faction.OfPlayer) {
 					Messages.Message ("MessageBeInsultedPawnGaveNameTo".Translate (recipient, value, initiator.Name.ToStringFull), initiator, MessageSound.Standard);

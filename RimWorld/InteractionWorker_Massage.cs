@@ -13,11 +13,11 @@ namespace RimWorld
 		/// </summary>
 		public override void Interacted (Pawn initiator, Pawn recipient, List<RulePackDef> extraSentencePacks)
 		{
-			this.AddPleasuredThought (initiator, recipient);
+			this.AddMassagedThought (initiator, recipient);
 			this.TryGiveName (initiator, recipient);
 		}
 
-		private void AddPleasuredThought (Pawn initiator, Pawn recipient)
+		private void AddMassagedThought (Pawn initiator, Pawn recipient)
 		{
 			Thought_Memory thought_Memory = (Thought_Memory)ThoughtMaker.MakeThought (SlaveThoughtDefOf.Massaged);
 			// The recipient alone gains the Massaged memory.
@@ -31,7 +31,7 @@ namespace RimWorld
 			if ((initiator.Name == null || initiator.Name.Numerical) && Rand.Value < initiator.RaceProps.nameOnNuzzleChance) {
 				// The previous label is read before it is overwritten, for use in the message.
 				string value = (initiator.Name == null) ? initiator.LabelIndefinite () : initiator.Name.ToStringFull;
-				initiator.Name = PawnBioAndNameGenerator.GeneratePawnName (initiator, NameStyle.Full, (string)null);
+				initiator.Name = PawnBioAndNameGenerator.GeneratePawnName (initiator, NameStyle.Full, null);
 				// Only a player-faction recipient triggers the message.
 				if (recipient.Faction == Faction.OfPlayer) {
 					Messages.Message ("MessageMassagedPawnGaveNameTo".Translate (recipient, value, initiator.Name.ToStringFull), initiator, MessageSound.Standard);

@@ -32,7 +32,7 @@ namespace RimWorld
 			if ((initiator.Name == null || initiator.Name.Numerical) && Rand.Value < initiator.RaceProps.nameOnNuzzleChance) {
 				// The old label is captured before renaming so the message can show both names.
 				string value = (initiator.Name == null) ? initiator.LabelIndefinite () : initiator.Name.ToStringFull;
-				initiator.Name = PawnBioAndNameGenerator.GeneratePawnName (initiator, NameStyle.Full, (string)null);
+				initiator.Name = PawnBioAndNameGenerator.GeneratePawnName (initiator, NameStyle.Full, null);
 				// The message is shown only when the recipient belongs to the player.
 				if (recipient.Faction == Faction.OfPlayer) {
 					Messages.Message ("MessagePleasuredPawnGaveNameTo".Translate (recipient, value, initiator.Name.ToStringFull), initiator, MessageSound.Standard);

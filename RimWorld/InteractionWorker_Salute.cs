@@ -13,11 +13,11 @@ namespace RimWorld
 		/// </summary>
 		public override void Interacted (Pawn initiator, Pawn recipient, List<RulePackDef> extraSentencePacks)
 		{
-			this.AddPleasuredThought (initiator, recipient);
+			this.AddSalutedThought (initiator, recipient);
 			this.TryGiveName (initiator, recipient);
 		}
 
-		private void AddPleasuredThought (Pawn initiator, Pawn recipient)
+		private void AddSalutedThought (Pawn initiator, Pawn recipient)
 		{
 			Thought_Memory thought_Memory = (Thought_Memory)ThoughtMaker.MakeThought (SlaveThoughtDefOf.Saluted);
 			// Only the recipient gains the Saluted memory.
@@ -31,7 +31,7 @@ namespace RimWorld
 			if ((initiator.Name == null || initiator.Name.Numerical) && Rand.Value < initiator.RaceProps.nameOnNuzzleChance) {
 				// The old label is taken before assignment so the message can show the change.
 				string value = (initiator.Name == null) ? initiator.LabelIndefinite () : initiator.Name.ToStringFull;
-				initiator.Name = PawnBioAndNameGenerator.GeneratePawnName (initiator, NameStyle.Full, (string)null);
+				initiator.Name = PawnBioAndNameGenerator.GeneratePawnName (initiator, NameStyle.Full, null);
 				// The notice appears only for player-faction recipients.
 				if (recipient.Faction == Faction.OfPlayer) {
 					Messages.Message ("MessageSalutedPawnGaveNameTo".Translate (recipient, value, initiator.Name.ToStringFull), initiator, MessageSound.Standard);
