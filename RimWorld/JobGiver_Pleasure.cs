@@ -16,7 +16,7 @@ namespace RimWorld
 		protected override Job TryGiveJob (Pawn pawn)
 		{
 			var list = pawn.Map.mapPawns.SpawnedPawnsInFaction(pawn.Faction);
-			Pawn pawn2;
+			Pawn target;
 			if (!list.Where(delegate(Pawn p)
 			{
 				bool result;
@@ -29,13 +29,13 @@ namespace RimWorld
 					result = false;
 				}
 				return result;
-			}).TryRandomElement(out pawn2))
+			}).TryRandomElement(out target))
 			{
 				// With no candidate, no job is given.
 				return null;
 			}
 			// The pawn walks to the target, and the job expires after 3000 ticks.
-			return new Job(SlaveJobDefOf.Pleasure, pawn2)
+			return new Job(SlaveJobDefOf.Pleasure, target)
 			{
 				locomotionUrgency = LocomotionUrgency.Walk,
 				expiryInterval = 3000

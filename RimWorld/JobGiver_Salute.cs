@@ -17,17 +17,15 @@ namespace RimWorld
         protected override Job TryGiveJob(Pawn pawn)
         {
             List<Pawn> allPawnsSpawned = pawn.Map.mapPawns.SpawnedPawnsInFaction(pawn.Faction);
-            Pawn result;
-            // The radius is written as a literal 15, matching MaxNuzzleDistance; both must change
-            // together.
+            Pawn target;
             if (!((from p in allPawnsSpawned
-                   where p != pawn && p.RaceProps.Humanlike && p.Position.InHorDistOf(pawn.Position, 15f) && pawn.GetRoom(RegionType.Set_Passable) == p.GetRoom(RegionType.Set_Passable) && !p.Position.IsForbidden(pawn) && p.CanCasuallyInteractNow(false)
-                   select p).TryRandomElement(out result)))
+                   where p != pawn && p.RaceProps.Humanlike && p.Position.InHorDistOf(pawn.Position, MaxNuzzleDistance) && pawn.GetRoom(RegionType.Set_Passable) == p.GetRoom(RegionType.Set_Passable) && !p.Position.IsForbidden(pawn) && p.CanCasuallyInteractNow(false)
+                   select p).TryRandomElement(out target)))
             {
                 return null;
             }
             // Walking pace, and the job expires after 3000 ticks if not finished.
-            return new Job(SlaveJobDefOf.Salute, result)
+            return new Job(SlaveJobDefOf.Salute, target)
             {
                 locomotionUrgency = LocomotionUrgency.Walk,
                 expiryInterval = 3000
