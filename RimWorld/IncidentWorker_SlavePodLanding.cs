@@ -17,25 +17,25 @@ namespace RimWorld
         public override bool TryExecute(IncidentParms parms)
 	{
 		Map map = (Map)parms.target;
-		IntVec3 intVec = DropCellFinder.TradeDropSpot(map);
+		IntVec3 dropSpot = DropCellFinder.TradeDropSpot(map);
 		Faction faction = Find.FactionManager.FirstFactionOfDef(FactionDefOf.PlayerColony);
 		PawnKindDef slavePodKind = UnsulliedPawnKindDefOf.Unsullied;
 		// The request fixes the kind, the player colony faction, the starter context and a male
 		// gender. Every other argument is passed positionally.
 		PawnGenerationRequest request = new PawnGenerationRequest (slavePodKind, faction, PawnGenerationContext.PlayerStarter, -1, false, false, false, false, true, false, 1f, false, true, true, false, false, null, null, null, Gender.Male, null, null);
 		// The pawn is created here but only enters the map through the drop pod below.
-		Pawn janus = PawnGenerator.GeneratePawn (request);
+		Pawn pawn = PawnGenerator.GeneratePawn (request);
 		string letterLabel = "LetterLabelRefugeePodCrash".Translate ();
 		string letterText = "RefugeePodCrash".Translate ();
-		Find.LetterStack.ReceiveLetter (letterLabel, letterText, LetterDefOf.BadNonUrgent, new TargetInfo (intVec, map, false));
+		Find.LetterStack.ReceiveLetter (letterLabel, letterText, LetterDefOf.BadNonUrgent, new TargetInfo (dropSpot, map, false));
 		// The pod opens after 180 ticks and leaves slag behind.
-		DropPodUtility.MakeDropPodAt (intVec, map, new ActiveDropPodInfo {
-			SingleContainedThing = janus,
+		DropPodUtility.MakeDropPodAt (dropSpot, map, new ActiveDropPodInfo {
+			SingleContainedThing = pawn,
 			openDelay = 180,
 			leaveSlag = true
                 });
 		// Faction is set to the player only after the pod has been placed.
-		janus.SetFaction (Faction.OfPlayer, null);
+		pawn.SetFaction (Faction.OfPlayer, null);
 		return true;
 	}
     }
