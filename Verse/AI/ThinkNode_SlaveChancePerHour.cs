@@ -27,19 +27,19 @@ namespace Verse.AI
             // other random draws. The seed depends on the pawn, the hour and this node, so
             // repeated checks within one hour give the same outcome.
             Rand.PushState();
-            var num = Gen.HashCombineInt(UniqueSaveKey, 26504059);
-            Rand.Seed = Rand.RandSeedForHour(pawn, num);
-            var aConditionIsMet = Rand.MTBEventOccurs(mtbHours, 250f, 250f);
+            var salt = Gen.HashCombineInt(UniqueSaveKey, 26504059);
+            Rand.Seed = Rand.RandSeedForHour(pawn, salt);
+            var eventOccurs = Rand.MTBEventOccurs(mtbHours, 250f, 250f);
             Rand.PopState();
-            if (!aConditionIsMet) return ThinkResult.NoJob;
+            if (!eventOccurs) return ThinkResult.NoJob;
 
             return base.TryIssueJobPackage(pawn, jobParams);
         }
 
         private int GetLastTryTick(Pawn pawn)
         {
-            if (pawn.mindState.thinkData.TryGetValue(UniqueSaveKey, out var num))
-                return num;
+            if (pawn.mindState.thinkData.TryGetValue(UniqueSaveKey, out var lastTryTick))
+                return lastTryTick;
             // Far in the past so the first check is never throttled.
             return -99999;
         }
@@ -62,10 +62,10 @@ namespace Verse.AI
             ThinkNode_SlaveChancePerHour_Constant node =
                 (ThinkNode_SlaveChancePerHour_Constant) base.DeepCopy(resolve);
             node.mtbHours = mtbHours;
-            return (ThinkNode) node;
+            return node;
         }
 
-        protected override float MtbHours(Pawn Pawn)
+        protected override float MtbHours(Pawn pawn)
         {
             return mtbHours;
         }
