@@ -15,10 +15,10 @@ namespace Verse
             Predicate<Thing> validator = (Thing t) => t.def.category == ThingCategory.Filth;
             // Search radius is 10 cells from the pawn and the filth must be reachable on its own
             // cell; returns null when nothing qualifies.
-            var t2 = GenClosest.ClosestThingReachable(pawn.Position, pawn.Map, ThingRequest.ForGroup(ThingRequestGroup.Filth), PathEndMode.OnCell, TraverseParms.For(pawn), 10f, validator);
-            if (t2 == null)
+            var filth = GenClosest.ClosestThingReachable(pawn.Position, pawn.Map, ThingRequest.ForGroup(ThingRequestGroup.Filth), PathEndMode.OnCell, TraverseParms.For(pawn), 10f, validator);
+            if (filth == null)
                 return null;
-            return new Job(JobDefOf.Clean, t2);
+            return new Job(JobDefOf.Clean, filth);
         }
     }
 
@@ -127,10 +127,10 @@ namespace Verse
 
             for (int i = 0; i < 500; i++)
             {
-                var node = region.RandomCell;
+                var randomCell = region.RandomCell;
                 for (int j = 0; j < 4; j++)
                 {
-                    var cell = node + GenAdj.CardinalDirections[j];
+                    var cell = randomCell + GenAdj.CardinalDirections[j];
                     var plant = cell.GetPlant(pawn.Map);
                     // Mature, harvestable crops are taken even without a designation; the
                     // designation loop below then catches marked plants that failed this test.
